@@ -13,7 +13,7 @@ namespace CALVOBEX.Monogame.ParticleSystem
 
         string Name { get; set; }
 
-        void ApplyEffect(ParticleSystem particleSystem, Texture2D texture);
+        void ApplyEffect(ParticleSystem particleSystem, GameTime gameTime);
     }
 
     public class ParticleSystemHost

@@ -10,7 +10,7 @@ namespace CALVOBEX.Monogame.ParticleSystem
     /// target and now and then re-rolls the emission speed. Angles here are in degrees and are
     /// converted to radians only when written to SparkleAngle.
     /// </summary>
-    public class fxFlame
+    public class fxFlame : GxParticleEffect
     {
         /// <summary>
         /// The centre the sway is built around. In SpriteBatch's y-down space, -90 degrees gives
