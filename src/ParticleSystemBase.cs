@@ -208,7 +208,7 @@ namespace CALVOBEX.Monogame.ParticleSystem
                 {
                     count++;
 
-                    if (count >= num_particles) break;
+                    if (count > num_particles) break;
 
                     if (IsDirectional)
                     {
