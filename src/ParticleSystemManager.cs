@@ -73,7 +73,7 @@ namespace CALVOBEX.Monogame.ParticleSystem
         {
             foreach (ParticleSystemHost psh in ParticleSystems)
             {
-                if (psh.ParticleSystem.Enabled)
+                if (psh.ParticleSystem.Visible)
                 {
                     psh.ParticleSystem.Draw(gameTime, globalTransformation,
                         spriteBatch);
