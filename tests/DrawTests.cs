@@ -1,3 +1,4 @@
+using System;
 using Microsoft.Xna.Framework;
 using CALVOBEX.Monogame.ParticleSystem;
 using Xunit;
@@ -114,6 +115,33 @@ namespace CALVOBEX.Monogame.ParticleSystem.Tests
             }
 
             Assert.InRange(sum / weight, expectedX - 0.5f, expectedX + 0.5f);
+        }
+
+        [Fact]
+        public void DirectionalBurstSpreadsItsStartOverTheBaseWidth()
+        {
+            ParticleSystem system = TestGraphics.Make(30, false, Color.White);
+            system.SparkleBaseWidth = 40f;
+            ParticleSystemManager manager = Register(system);
+            system.AddParticles(new Vector2(32, 32));
+            manager.Update(TestGraphics.Frame(0.5f));
+
+            Color[] pixels = DrawAll(manager, Color.Black);
+            int left = TestGraphics.Size;
+            int right = 0;
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                if (pixels[i].R > 0)
+                {
+                    Assert.InRange(i / TestGraphics.Size, 29, 35);
+                    left = Math.Min(left, i % TestGraphics.Size);
+                    right = Math.Max(right, i % TestGraphics.Size);
+                }
+            }
+
+            // Starts lie in [12, 52), each drawn about 3.5 pixels wide.
+            Assert.InRange(left, 10, 21);
+            Assert.InRange(right, 43, 54);
         }
 
         #endregion
