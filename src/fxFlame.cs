@@ -98,8 +98,8 @@ namespace CALVOBEX.Monogame.ParticleSystem
             set { _MaxAngle = value; }
         }
 
-        private Random _DirectionalRandom = new Random((int)(DateTime.Now.Ticks / 2));
-        private Random _PowerRandom = new Random((int)(DateTime.Now.Ticks / 2));
+        private Random _DirectionalRandom = new Random();
+        private Random _PowerRandom = new Random();
         private Random random = new Random();
 
         public string Key { get; set; }
