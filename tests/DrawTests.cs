@@ -6,8 +6,8 @@ using Xunit;
 namespace CALVOBEX.Monogame.ParticleSystem.Tests
 {
     /// <summary>
-    /// Drawing through SpriteBatch, read back from a render target (job 4), the motion it shows,
-    /// and the colour helper (job 8).
+    /// Drawing through SpriteBatch, read back from a render target, the motion it shows, and the
+    /// colour helper.
     /// </summary>
     public class DrawTests
     {

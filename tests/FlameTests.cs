@@ -6,7 +6,7 @@ using Xunit;
 namespace CALVOBEX.Monogame.ParticleSystem.Tests
 {
     /// <summary>
-    /// Effects on a host (job 6) and the flame's sway and spin (job 7).
+    /// Effects on a host and the flame's sway and spin.
     /// </summary>
     public class FlameTests
     {

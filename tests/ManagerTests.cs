@@ -7,8 +7,7 @@ using Xunit;
 namespace CALVOBEX.Monogame.ParticleSystem.Tests
 {
     /// <summary>
-    /// Registering systems, emitting bursts, updating and managing the collection (jobs 1, 2, 3
-    /// and 5).
+    /// Registering systems, emitting bursts, updating and managing the collection.
     /// </summary>
     public class ManagerTests
     {
