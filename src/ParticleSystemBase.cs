@@ -382,21 +382,21 @@ namespace CALVOBEX.Monogame.ParticleSystem
                                 // alpha with the colour's own alpha.
                                 scale = maxScale * SparkleMaxSizeMultiplier;
 
-                                int indix = random.Next(0, this.BaseColorArray.Length);
-                                baseColor = this.BaseColorArray[indix];
+                                int index = random.Next(0, this.BaseColorArray.Length);
+                                baseColor = this.BaseColorArray[index];
 
                                 alpha = 1; // Must match max alpha
                             }
                             else
                             {
-                                int indix = random.Next(0, this.BaseColorArray.Length);
-                                baseColor = CE.FromColor(this.BaseColorArray[indix], alpha);
+                                int index = random.Next(0, this.BaseColorArray.Length);
+                                baseColor = CE.FromColor(this.BaseColorArray[index], alpha);
                             }
                         }
                         else if (this.BaseColorArray != null && this.BaseColorArray.Length > 0)
                         {
-                            int indix = random.Next(0, this.BaseColorArray.Length);
-                            baseColor = CE.FromColor(this.BaseColorArray[indix], alpha);
+                            int index = random.Next(0, this.BaseColorArray.Length);
+                            baseColor = CE.FromColor(this.BaseColorArray[index], alpha);
                         }
                         else
                         {
