@@ -229,7 +229,7 @@ namespace CALVOBEX.Monogame.ParticleSystem
                             {
                                 // Still time lies in [StillTimeMin, StillTimeMin + StillTimeMax),
                                 // e.g. 1 + [0,3) gives 1..4 seconds.
-                                _StillTo = StillTimeMin + (float)_DirectionalRandom.NextDouble() * (float)StillTimeMax;
+                                _StillTo = StillTimeMin + (float)_DirectionalRandom.NextDouble() * StillTimeMax;
                             }
                             else
                             {
@@ -301,8 +301,7 @@ namespace CALVOBEX.Monogame.ParticleSystem
 
                 // The step is proportional to dt, so the average turn rate is about Speed / 2
                 // degrees per second regardless of frame rate.
-                _CurSpeed = this._Speed * (float)_DirectionalRandom.NextDouble() *
-                    (float)gametime.ElapsedGameTime.TotalSeconds;
+                _CurSpeed = this._Speed * (float)_DirectionalRandom.NextDouble() * dt;
             }
 
 
