@@ -189,7 +189,7 @@ namespace CALVOBEX.Monogame.ParticleSystem
             this.minScale = minscale;
             this.maxScale = maxscale;
             this.TypeIsSmoke = typeissmoke;
-            this.BaseColor = new Color(new Vector3(1f, 1f, 1f));
+            this.BaseColor = Color.White;
             this.Alpha = alpha;
             this.Glitter = glitter;
         }
