@@ -1,8 +1,5 @@
-using System;
 using System.Collections.Generic;
-using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 
 
 namespace CALVOBEX.Monogame.ParticleSystem

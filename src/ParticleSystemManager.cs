@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using CALVOBEX.Monogame.ParticleSystem;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -32,7 +31,7 @@ namespace CALVOBEX.Monogame.ParticleSystem
 
         #endregion
 
-        #region private Memebers
+        #region private Members
 
         private List<ParticleSystemHost> ParticleSystems = new List<ParticleSystemHost>();
      
